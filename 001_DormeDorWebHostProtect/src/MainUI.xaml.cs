@@ -1,0 +1,41 @@
+/*
+ * Hosts the panel for one machine. It builds a MainViewModel through
+ * DialogViewModel.CreateViewModel with the machine id and sets it as the DataContext, so the XAML
+ * bindings reach Power, both lists and the commands.
+ */
+using System.Windows;
+using System.Windows.Controls;
+
+using PC.Common;
+
+namespace DormeDor.Web.HostProtect
+{
+	/// <summary>
+	/// MainUI.xaml 的交互逻辑
+	/// </summary>
+	public partial class MainUI : UserControl
+	{
+        MainViewModel _tmp_vm = null;
+
+        public MainUI(string machineId)
+        {
+            MainUIEx(machineId);
+        }
+
+		void MainUIEx(string machieId)
+		{
+            this.InitializeComponent();
+
+            // The as cast yields null if the factory returns another type, leaving the view
+            // unbound.
+            this._tmp_vm = PC.Common.DialogViewModel.CreateViewModel(machieId, typeof(MainViewModel)) as MainViewModel;
+            this.DataContext = this._tmp_vm;
+            this.Loaded += new RoutedEventHandler(MainUI_Loaded);
+		}
+
+        void MainUI_Loaded(object sender, RoutedEventArgs e)
+        {
+            
+        }
+    }
+}

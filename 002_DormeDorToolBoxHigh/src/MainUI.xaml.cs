@@ -1,0 +1,48 @@
+/*
+ * Sets up the panel. It loads the XAML, gets a MainViewModel for the given machine id from the
+ * shared DialogViewModel factory, and starts its status read before binding it as DataContext. On
+ * OEM clients the detail button is hidden.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using PC.Common;
+using DormeDor.ToolBox.High.ViewModel;
+
+namespace DormeDor.ToolBox.High
+{
+    /// <summary>
+    /// 主页面
+    /// </summary>
+    public partial class MainUI
+    {
+        DormeDor.ToolBox.High.ViewModel.MainViewModel tmp_cc_vm;
+
+        /// <summary>
+        /// 基础页面
+        /// </summary>
+        public MainUI(string machieId)
+        {
+            MainUIEx(machieId);
+        }
+
+        void MainUIEx(string machieId)
+        {
+            this.InitializeComponent();
+
+            tmp_cc_vm = PC.Common.DialogViewModel.CreateViewModel(machieId, typeof(DormeDor.ToolBox.High.ViewModel.MainViewModel)) as DormeDor.ToolBox.High.ViewModel.MainViewModel;
+            // Init only starts an asynchronous status read, so it can run before DataContext is
+            // set; its callbacks fill bound properties later.
+            tmp_cc_vm.Init();
+            base.DataContext = tmp_cc_vm;
+
+            if (PC.Common.YSClient.ClientConfig.ClientType == eClientType.OEM)
+            {
+                //#LXBD-193 精简原有界面定制功能，OEM版暂时只保留开启/屏蔽Web后门上传、一键关闭防护等自身定义功能
+                //#LXBD-268 精简高级防护(OEM版屏蔽高级防护列表明细，只保存一键关闭/开启高级防护功能)
+                this.btnDetail.Visibility = Visibility.Collapsed;
+            }
+        }
+    }
+}
