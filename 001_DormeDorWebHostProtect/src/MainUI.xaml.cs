@@ -35,7 +35,8 @@ namespace DormeDor.Web.HostProtect
 
         void MainUI_Loaded(object sender, RoutedEventArgs e)
         {
-            
+            this._tmp_vm.ViewBaseWin = Window.GetWindow(this);
+            this._tmp_vm.ViewModel_LoadedCommand.Execute(null);
         }
     }
 }

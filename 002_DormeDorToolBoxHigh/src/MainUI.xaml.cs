@@ -36,6 +36,7 @@ namespace DormeDor.ToolBox.High
             // set; its callbacks fill bound properties later.
             tmp_cc_vm.Init();
             base.DataContext = tmp_cc_vm;
+            this.Loaded += (sender, e) => tmp_cc_vm.ViewBaseWin = Window.GetWindow(this);
 
             if (PC.Common.YSClient.ClientConfig.ClientType == eClientType.OEM)
             {
