@@ -23,7 +23,7 @@ namespace PC.Common
 
         public DialogViewModel()
         {
-            Dispatcher = Dispatcher.CurrentDispatcher;
+            Dispatcher = new UIDispatcher(System.Windows.Threading.Dispatcher.CurrentDispatcher);
             SaveCommand = new RelayCommand<object>(p => execute_Save(p), p => canExecute_Save(p));
             ClosedCommand = new RelayCommand<object>(p => execute_Closed(p));
             ViewModel_LoadedCommand = new RelayCommand<object>(p => execute_ViewModel_Loaded(p));
@@ -47,7 +47,7 @@ namespace PC.Common
         /// </summary>
         protected string[] hids;
 
-        public Dispatcher Dispatcher { get; private set; }
+        public UIDispatcher Dispatcher { get; private set; }
 
         // Held as object so the class also loads where WPF's assemblies are missing (the tests).
         object viewBaseWin;
@@ -121,6 +121,26 @@ namespace PC.Common
         public virtual void Dispose()
         {
             Cleanup();
+        }
+    }
+
+    /// <summary>
+    /// The UI thread's dispatcher, which the view models post to from the agent's callbacks. It
+    /// posts at normal priority through the overload that Mono implements too, so the tests run
+    /// the posts.
+    /// </summary>
+    public class UIDispatcher
+    {
+        readonly Dispatcher dispatcher;
+
+        public UIDispatcher(Dispatcher dispatcher)
+        {
+            this.dispatcher = dispatcher;
+        }
+
+        public DispatcherOperation BeginInvoke(Delegate method)
+        {
+            return dispatcher.BeginInvoke(DispatcherPriority.Normal, method);
         }
     }
 }

@@ -47,11 +47,12 @@ namespace PC.Common
         /// </summary>
         public int Index { get; set; }
 
-        // Held as object so the class also loads where WPF's assemblies are missing (the tests).
-        object showOpen = Visibility.Collapsed;
+        // Held as object, hidden until set, so the class also loads where WPF's assemblies are
+        // missing (the tests).
+        object showOpen;
         public Visibility ShowOpen
         {
-            get { return (Visibility)showOpen; }
+            get { return showOpen is Visibility ? (Visibility)showOpen : Visibility.Collapsed; }
             set
             {
                 if (!value.Equals(showOpen))
