@@ -85,7 +85,6 @@ namespace PC.Common
         readonly Dictionary<eFuncType, FuncMeunVO> menus = new Dictionary<eFuncType, FuncMeunVO>()
         {
             { eFuncType.WebShell, new FuncMeunVO() { FuncName = "高级防护", FuncDesc = "防御WebShell、SQL注入、文件上传等未知的安全威胁" } },
-            { eFuncType.AdminLoginProtectUI, new FuncMeunVO() { FuncName = "管理员登录保护", FuncDesc = "只允许授权的地址登录服务器" } },
             { eFuncType.MalDnsAnalysis, new FuncMeunVO() { FuncName = "域名恶意解析防护", FuncDesc = "阻止未授权的域名解析到本服务器" } }
         };
 

@@ -115,7 +115,6 @@ namespace PC.Common
         }
 
         readonly string[] hids;
-        readonly Dictionary<string, XmlDocument> cache = new Dictionary<string, XmlDocument>();
 
         XmlDocumentViewModel(string machineId)
         {
@@ -123,23 +122,21 @@ namespace PC.Common
         }
 
         /// <summary>
-        /// Hands the document to the callback, or null when the agent fails; with useCache the
-        /// last document seen is taken without asking the agent.
+        /// Hands the agent's document to the callback, or null when the agent fails.
         /// </summary>
         public void AsyncGetXmlDocument(string path, bool useCache, Action<XmlDocument> callback)
         {
-            XmlDocument doc;
-            lock (cache)
-            {
-                if (useCache && cache.TryGetValue(path, out doc))
-                {
-                    callback(doc);
-                    return;
-                }
-            }
-
             DataTransfer dt = new DataTransfer();
-            dt.webfilter_config_end += (xml, ec, user_param) => callback(ec ? Remember(path, xml) : null);
+            dt.webfilter_config_end += (xml, ec, user_param) =>
+            {
+                XmlDocument doc = null;
+                if (ec)
+                {
+                    doc = new XmlDocument();
+                    doc.LoadXml(xml);
+                }
+                callback(doc);
+            };
             dt.call_get_webfilter_config_async(hids, path, null);
         }
 
@@ -155,42 +152,16 @@ namespace PC.Common
 
         public void set_webfilter_attr_async(Reserve.FuncAllType type, string xpath, string attribute, string value, Action<ECR> callback)
         {
-            string path = XmlDocumentHelper.getXmlPath(type);
             DataTransfer dt = new DataTransfer();
-            dt.webfilter_config_end += (xml, ec, user_param) =>
-            {
-                Remember(path, xml);
-                callback(ec);
-            };
-            dt.call_set_webfilter_attr_async(hids, path, xpath, attribute, value, null);
+            dt.webfilter_config_end += (xml, ec, user_param) => callback(ec);
+            dt.call_set_webfilter_attr_async(hids, XmlDocumentHelper.getXmlPath(type), xpath, attribute, value, null);
         }
 
         void SetConfig(Reserve.FuncAllType type, bool add, string parent, string json, Action<XmlOperateResult> callback)
         {
-            string path = XmlDocumentHelper.getXmlPath(type);
             DataTransfer dt = new DataTransfer();
-            dt.webfilter_config_end += (xml, ec, user_param) =>
-            {
-                Remember(path, xml);
-                callback(new XmlOperateResult() { Result = ec, Message = ec.Desc(), Tag = ec });
-            };
-            dt.call_set_webfilter_config_async(hids, path, add, parent, json, null);
-        }
-
-        XmlDocument Remember(string path, string xml)
-        {
-            if (xml == null)
-            {
-                return null;
-            }
-
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml);
-            lock (cache)
-            {
-                cache[path] = doc;
-            }
-            return doc;
+            dt.webfilter_config_end += (xml, ec, user_param) => callback(new XmlOperateResult() { Result = ec, Message = ec.Desc(), Tag = ec });
+            dt.call_set_webfilter_config_async(hids, XmlDocumentHelper.getXmlPath(type), add, parent, json, null);
         }
     }
 }

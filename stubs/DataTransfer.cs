@@ -87,7 +87,7 @@ namespace JRpc.DataTransfer
             Answer(() =>
             {
                 ECR ec = Ok();
-                if (indexes.Length != values.Length || indexes.Any(i => i >= StatusCount))
+                if (indexes.Any(i => i >= StatusCount))
                 {
                     ec = new ECR(2, "无效的防护序号");
                 }
