@@ -27,8 +27,8 @@ namespace DormeDor.Web.HostProtect
         #region override
 
         /// <summary>
-        /// Runs on the view's Loaded event. The isLoaded flag makes the fetch happen once, so a
-        /// second Loaded event cannot append the same list items again.
+        /// Runs on the view's Loaded event. The isLoaded flag keeps a fetched document from being
+        /// read twice, so a second Loaded event cannot append the same list items again.
         /// </summary>
         protected override void execute_ViewModel_Loaded(object param)
         {
@@ -41,9 +41,12 @@ namespace DormeDor.Web.HostProtect
             this.ShowMask = true;
             tmp_xml_vm.AsyncGetXmlDocument(XmlDocumentHelper.getXmlPath(Reserve.FuncAllType.MalDnsAnalysis), false, (tmp_result) =>
             {
-                // With no document, the callback ends and both lists stay empty.
+                // With no document, both lists stay empty, the mask is cleared and the next
+                // Loaded event fetches again.
                 if (tmp_result == null)
                 {
+                    isLoaded = false;
+                    this.ShowMask = false;
                     return;
                 }
                 
@@ -137,7 +140,7 @@ namespace DormeDor.Web.HostProtect
         private const eFuncType FuncType = (eFuncType)118;
 
         /// <summary>
-        /// Guards execute_ViewModel_Loaded so it fetches only once per view model.
+        /// Guards execute_ViewModel_Loaded so it fetches once per view model, unless no document came.
         /// </summary>
         bool isLoaded;
 
@@ -217,6 +220,8 @@ namespace DormeDor.Web.HostProtect
 
                     if (!ecr)
                     {
+                        // The switch goes back to the state the server still holds.
+                        this.Power = !this.Power;
                         // The failure message is posted to the UI thread because it is shown from
                         // the service callback.
                         this.Dispatcher.BeginInvoke((Action)(() =>
