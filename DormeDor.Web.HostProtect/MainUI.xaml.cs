@@ -15,28 +15,28 @@ namespace DormeDor.Web.HostProtect
 	/// </summary>
 	public partial class MainUI : UserControl
 	{
-        MainViewModel _tmp_vm = null;
+        MainViewModel viewModel = null;
 
         public MainUI(string machineId)
         {
             MainUIEx(machineId);
         }
 
-		void MainUIEx(string machieId)
+		void MainUIEx(string machineId)
 		{
             this.InitializeComponent();
 
             // The as cast yields null if the factory returns another type, leaving the view
             // unbound.
-            this._tmp_vm = PC.Common.DialogViewModel.CreateViewModel(machieId, typeof(MainViewModel)) as MainViewModel;
-            this.DataContext = this._tmp_vm;
+            this.viewModel = PC.Common.DialogViewModel.CreateViewModel(machineId, typeof(MainViewModel)) as MainViewModel;
+            this.DataContext = this.viewModel;
             this.Loaded += new RoutedEventHandler(MainUI_Loaded);
 		}
 
         void MainUI_Loaded(object sender, RoutedEventArgs e)
         {
-            this._tmp_vm.ViewBaseWin = Window.GetWindow(this);
-            this._tmp_vm.ViewModel_LoadedCommand.Execute(null);
+            this.viewModel.ViewBaseWin = Window.GetWindow(this);
+            this.viewModel.ViewModel_LoadedCommand.Execute(null);
         }
     }
 }

@@ -2,7 +2,7 @@
  * Loads the machine's malicious-domain-resolution settings from its remote XML configuration once
  * and shows them as a switch plus white and black lists. If the host_protect_on node is missing,
  * it creates that node with the switch off. The toggle, add and delete commands each call the
- * shared tmp_xml_vm service for this machine and upload an operation log from the callback. Each
+ * shared XmlDocumentViewModel for this machine and upload an operation log from the callback. Each
  * of them changes WhiteDomains or BlackDomains, on the dispatcher, only after the remote call
  * reports success. ShowMask is raised before each remote call so the loading overlay covers the
  * panel while it runs.
@@ -39,11 +39,11 @@ namespace DormeDor.Web.HostProtect
             Power = false;
             isLoaded = true;
             this.ShowMask = true;
-            tmp_xml_vm.AsyncGetXmlDocument(XmlDocumentHelper.getXmlPath(Reserve.FuncAllType.MalDnsAnalysis), false, (tmp_result) =>
+            xmlViewModel.AsyncGetXmlDocument(XmlDocumentHelper.getXmlPath(Reserve.FuncAllType.MalDnsAnalysis), false, (document) =>
             {
                 // With no document, both lists stay empty, the mask is cleared and the next
                 // Loaded event fetches again.
-                if (tmp_result == null)
+                if (document == null)
                 {
                     isLoaded = false;
                     this.ShowMask = false;
@@ -52,10 +52,10 @@ namespace DormeDor.Web.HostProtect
                 
                 // Whether host_protect_on exists decides between reading the existing
                 // configuration and creating a fresh one.
-                XmlNodeList tmp_lst_nodes = tmp_result.SelectNodes("//host_protect_on");
-                if (tmp_lst_nodes != null && tmp_lst_nodes.Count > 0)
+                XmlNodeList nodes = document.SelectNodes("//host_protect_on");
+                if (nodes != null && nodes.Count > 0)
                 {
-                    Power = XmlDocumentHelper.getAttributeValue(tmp_result, "//host_protect_on", "bool", Power);
+                    Power = XmlDocumentHelper.getAttributeValue(document, "//host_protect_on", "bool", Power);
 
                     // The lists are bound to ListBoxes, so they are filled inside an action posted
                     // to the UI dispatcher.
@@ -63,22 +63,22 @@ namespace DormeDor.Web.HostProtect
                     {
                         // Each item child under host_protect_black holds one domain in its
                         // InnerText.
-                        tmp_lst_nodes = tmp_result.SelectNodes("//host_protect_on/host_protect_black/item");
-                        foreach (XmlNode tmp_node in tmp_lst_nodes)
+                        nodes = document.SelectNodes("//host_protect_on/host_protect_black/item");
+                        foreach (XmlNode node in nodes)
                         {
                             // Each black entry is queued as a separate dispatcher action. These
                             // run after the enclosing action returns, so they are added after the
                             // white entries.
                             this.Dispatcher.BeginInvoke(new Action(() =>
                             {
-                                BlackDomains.Add(tmp_node.InnerText);
+                                BlackDomains.Add(node.InnerText);
                             }));
                         }
 
-                        tmp_lst_nodes = tmp_result.SelectNodes("//host_protect_on/host_protect_white/item");
-                        foreach (XmlNode tmp_node in tmp_lst_nodes)
+                        nodes = document.SelectNodes("//host_protect_on/host_protect_white/item");
+                        foreach (XmlNode node in nodes)
                         {
-                            WhiteDomains.Add(tmp_node.InnerText);
+                            WhiteDomains.Add(node.InnerText);
                         }
                     }));
 
@@ -114,7 +114,7 @@ namespace DormeDor.Web.HostProtect
 
                     // An empty parent path is passed here, unlike the host_protect_on/... paths
                     // used when adding or deleting list items.
-                    tmp_xml_vm.add_webfilter_config_async(Reserve.FuncAllType.MalDnsAnalysis, string.Empty, entityJson, (ecr) =>
+                    xmlViewModel.add_webfilter_config_async(Reserve.FuncAllType.MalDnsAnalysis, string.Empty, entityJson, (ecr) =>
                     {
                         if (!ecr.Result)
                         {
@@ -127,8 +127,6 @@ namespace DormeDor.Web.HostProtect
                         this.ShowMask = false;
                     });
                 }
-                
-                return;
             });
         }
 
@@ -137,7 +135,7 @@ namespace DormeDor.Web.HostProtect
         /// <summary>
         /// Menu type handed to GetMeunByType to find this panel's Func entry.
         /// </summary>
-        private const eFuncType FuncType = (eFuncType)118;
+        private const eFuncType FuncType = eFuncType.MalDnsAnalysis;
 
         /// <summary>
         /// Guards execute_ViewModel_Loaded so it fetches once per view model, unless no document came.
@@ -148,19 +146,19 @@ namespace DormeDor.Web.HostProtect
         /// Remote configuration service bound to this machine. Every load, toggle, add and delete
         /// goes through it.
         /// </summary>
-        XmlDocumentViewModel tmp_xml_vm = null;
+        XmlDocumentViewModel xmlViewModel = null;
 
-        public MainViewModel(string machieId)
-            : base(machieId)
+        public MainViewModel(string machineId)
+            : base(machineId)
         {
-            tmp_xml_vm = XmlDocumentViewModel.CreateInstance(machieId);
+            xmlViewModel = XmlDocumentViewModel.CreateInstance(machineId);
 
             this.PowerCommand = new RelayCommand(PowerCommandImplement);
             this.AddWhiteCommand = new RelayCommand<object>(AddWhiteCommandImplement);
             this.DelWhiteCommand = new RelayCommand<object>(DelWhiteCommandImplement);
             this.DelBlackCommand = new RelayCommand<object>(DelBlackCommandImplement);
 
-            this.Func = FuncMeunViewModel.CreateInstance(machieId).GetMeunByType(FuncType);
+            this.Func = FuncMeunViewModel.CreateInstance(machineId).GetMeunByType(FuncType);
 
             // Created before any Loaded event can fire, so the load callback and the commands
             // always find non-null collections.
@@ -202,7 +200,7 @@ namespace DormeDor.Web.HostProtect
             // pushed the value through the binding. Power therefore holds the new state, which is
             // sent as "1" or "0".
             this.ShowMask = true;
-            tmp_xml_vm.set_webfilter_attr_async(
+            xmlViewModel.set_webfilter_attr_async(
                 Reserve.FuncAllType.MalDnsAnalysis,
                 "//host_protect_on",
                 "bool",
@@ -250,10 +248,10 @@ namespace DormeDor.Web.HostProtect
             string OpCode = obj.ToString();
 
             JDomainNameViewModel vm = new JDomainNameViewModel();
-            JDomainName uc_dlgContent = new JDomainName();
+            JDomainName dialogContent = new JDomainName();
             // The dialog returns true only through JDomainNameViewModel's Save. Closing it gives
             // false, and null is also treated as a cancel.
-            bool? dlgResult = DialogHelper.ShowSubDialog(uc_dlgContent, "新增域名", vm, this.ViewBaseWin, false);
+            bool? dlgResult = DialogHelper.ShowSubDialog(dialogContent, "新增域名", vm, this.ViewBaseWin, false);
             if (dlgResult == null || !dlgResult.Value)
             {
                 return;
@@ -264,7 +262,7 @@ namespace DormeDor.Web.HostProtect
                 // The duplicate check is exact, case-sensitive and untrimmed. With "example.com"
                 // already listed, "Example.com" or " example.com" passes and is sent to the
                 // server.
-                if (WhiteDomains.FirstOrDefault(A => A == vm.ADName) != null)
+                if (WhiteDomains.FirstOrDefault(domain => domain == vm.ADName) != null)
                 {
                     this.Dispatcher.BeginInvoke((Action)(() =>
                     {
@@ -275,7 +273,7 @@ namespace DormeDor.Web.HostProtect
             }
             else
             {
-                if (BlackDomains.FirstOrDefault(A => A == vm.ADName) != null)
+                if (BlackDomains.FirstOrDefault(domain => domain == vm.ADName) != null)
                 {
                     this.Dispatcher.BeginInvoke((Action)(() =>
                     {
@@ -299,7 +297,7 @@ namespace DormeDor.Web.HostProtect
 
                 // OpCode picks the parent node. The domain is serialized from an XmlJsonItemVO
                 // whose item is the name.
-                tmp_xml_vm.add_webfilter_config_async(
+                xmlViewModel.add_webfilter_config_async(
                     Reserve.FuncAllType.MalDnsAnalysis, 
                     OpCode == "1" ? "//host_protect_on/host_protect_white" : "//host_protect_on/host_protect_black",
                     JsonHelper.ToJsonString(new XmlJsonItemVO() { item = domainName }),
@@ -379,7 +377,7 @@ namespace DormeDor.Web.HostProtect
         {
             this.ShowMask = true;
 
-            tmp_xml_vm.del_webfilter_config_async(
+            xmlViewModel.del_webfilter_config_async(
                 Reserve.FuncAllType.MalDnsAnalysis,
                 OpCode == 1 ? "//host_protect_on/host_protect_white" : "//host_protect_on/host_protect_black",
                 JsonHelper.ToJsonString(new XmlJsonItemVO() { item = domainName }),
