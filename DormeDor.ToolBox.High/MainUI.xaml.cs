@@ -5,8 +5,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 using PC.Common;
 using DormeDor.ToolBox.High.ViewModel;
 
@@ -17,26 +15,26 @@ namespace DormeDor.ToolBox.High
     /// </summary>
     public partial class MainUI
     {
-        DormeDor.ToolBox.High.ViewModel.MainViewModel tmp_cc_vm;
+        MainViewModel viewModel;
 
         /// <summary>
         /// 基础页面
         /// </summary>
-        public MainUI(string machieId)
+        public MainUI(string machineId)
         {
-            MainUIEx(machieId);
+            MainUIEx(machineId);
         }
 
-        void MainUIEx(string machieId)
+        void MainUIEx(string machineId)
         {
             this.InitializeComponent();
 
-            tmp_cc_vm = PC.Common.DialogViewModel.CreateViewModel(machieId, typeof(DormeDor.ToolBox.High.ViewModel.MainViewModel)) as DormeDor.ToolBox.High.ViewModel.MainViewModel;
+            viewModel = PC.Common.DialogViewModel.CreateViewModel(machineId, typeof(MainViewModel)) as MainViewModel;
             // Init only starts an asynchronous status read, so it can run before DataContext is
             // set; its callbacks fill bound properties later.
-            tmp_cc_vm.Init();
-            base.DataContext = tmp_cc_vm;
-            this.Loaded += (sender, e) => tmp_cc_vm.ViewBaseWin = Window.GetWindow(this);
+            viewModel.Init();
+            base.DataContext = viewModel;
+            this.Loaded += (sender, e) => viewModel.ViewBaseWin = Window.GetWindow(this);
 
             if (PC.Common.YSClient.ClientConfig.ClientType == eClientType.OEM)
             {

@@ -164,10 +164,10 @@ namespace DormeDor.ToolBox.High.ViewModel
         /// <summary>
         /// ViewModel的实例构造
         /// </summary>
-        public MainViewModel(string machieId)
-            : base(machieId)
+        public MainViewModel(string machineId)
+            : base(machineId)
         {
-            Func = FuncMeunViewModel.CreateInstance(machieId).GetMeunByType(eFuncType.WebShell);
+            Func = FuncMeunViewModel.CreateInstance(machineId).GetMeunByType(eFuncType.WebShell);
             this.defaultFuncDesc = Func.FuncDesc;
 
             this.DetailCommand = new RelayCommand(() =>
@@ -189,7 +189,7 @@ namespace DormeDor.ToolBox.High.ViewModel
                 IMessengerEx.Send(new NotificationMessage("1", eFuncType.AdminLoginProtectUI, MachineId), PC.Common.eNotifyType.PROTECT_AUTHORITY_CHANGED);
             });
 
-            this.MenuModel = FuncMeunViewModel.CreateInstance(machieId);
+            this.MenuModel = FuncMeunViewModel.CreateInstance(machineId);
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace DormeDor.ToolBox.High.ViewModel
                 {
                     if (i == 0)
                     {
-                        this.Power = status[i] == 1 ? true : false;
+                        this.Power = status[i] == 1;
                     }
                     else
                     {
@@ -333,7 +333,7 @@ namespace DormeDor.ToolBox.High.ViewModel
             this.MenuModel.HighProtectListMenu.ToList().ForEach(a =>
             {
                 // Sub-protection toggles are shown only while the master switch is on.
-                a.ShowOpen = this.Power == true ? Visibility.Visible : Visibility.Collapsed;
+                a.ShowOpen = this.Power ? Visibility.Visible : Visibility.Collapsed;
             });
 
             if (IsFromJump && !Power)
@@ -382,7 +382,7 @@ namespace DormeDor.ToolBox.High.ViewModel
                     //非授权状态的OEM版
                     this.MenuModel.HighProtectListMenu.ToList().ForEach(a =>
                     {
-                        a.ShowOpen = this.Power == true ? Visibility.Visible : Visibility.Collapsed;
+                        a.ShowOpen = this.Power ? Visibility.Visible : Visibility.Collapsed;
                     });
 
                     DataTransfer dataTransfer = new DataTransfer();
@@ -406,16 +406,16 @@ namespace DormeDor.ToolBox.High.ViewModel
                         //#LXBD-111 (OEM单机Key版 消息发送)
                         IMessengerEx.Send(new NotificationMessage(eFuncType.WebShell, Power, MachineId), PC.Common.eNotifyType.PROTECT_FUNC_CHANGED);
                     });
-                    dataTransfer.call_set_adv_protect_status_async(hids, new uint[] { 0 }, new uint[] { Convert.ToUInt32(Power ? 1 : 0) }, null);
+                    dataTransfer.call_set_adv_protect_status_async(hids, new uint[] { 0 }, new uint[] { Power ? 1u : 0u }, null);
                     return;
                 }
 
                 // Turning on warns of monthly billing; turning off warns of lost protection.
-                string str = Power ? "此功能为按月收费功能，确定要开通吗？" : "关闭高级防护后将无法防御未知的安全威胁，确定要关闭吗？";
+                string confirmText = Power ? "此功能为按月收费功能，确定要开通吗？" : "关闭高级防护后将无法防御未知的安全威胁，确定要关闭吗？";
 
                 //提示
                 //#LXBD-13 防护，弹出框中的“是”更改过来。
-                if (PC.Common.MessageBox.Show(this.ViewBaseWin, str, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
+                if (PC.Common.MessageBox.Show(this.ViewBaseWin, confirmText, MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
                 {
                     // Cancel flips Power back and clears the mask, so nothing is sent.
                     this.Power = !this.Power;
@@ -423,17 +423,17 @@ namespace DormeDor.ToolBox.High.ViewModel
                     return;
                 }
 
-                Action<HttpsResult> setCallback = delegate(HttpsResult callback)
+                Action<HttpsResult> setCallback = delegate(HttpsResult httpResult)
                 {
                     // Billing accepted: the view is updated and listeners notified before the
                     // machine write, and a failed write then shows its error but leaves Power as
                     // set.
-                    if (callback.errorcode == "0")
+                    if (httpResult.errorcode == "0")
                     {
                         //设置防护子功能显示状态
                         this.MenuModel.HighProtectListMenu.ToList().ForEach(a =>
                         {
-                            a.ShowOpen = this.Power == true ? Visibility.Visible : Visibility.Collapsed;
+                            a.ShowOpen = this.Power ? Visibility.Visible : Visibility.Collapsed;
                         });
 
                         // On, no price shows; off, the last billing price shows again.
@@ -456,7 +456,7 @@ namespace DormeDor.ToolBox.High.ViewModel
                                 }));
                             }
                         });
-                        dataTransfer.call_set_adv_protect_status_async(hids, new uint[] { 0 }, new uint[] { Convert.ToUInt32(Power ? 1 : 0) }, null);
+                        dataTransfer.call_set_adv_protect_status_async(hids, new uint[] { 0 }, new uint[] { Power ? 1u : 0u }, null);
                         return;
                     }
 
@@ -466,7 +466,7 @@ namespace DormeDor.ToolBox.High.ViewModel
 
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        PC.Common.MessageBox.Show(this.ViewBaseWin, callback.errormeg);
+                        PC.Common.MessageBox.Show(this.ViewBaseWin, httpResult.errormeg);
                     }));
                 };
                 SetState(setCallback);
